@@ -853,9 +853,7 @@ namespace Calrito.OPCToolbox.Server
             {
                 for (int i = 0; i < itemCnt; i++)
                 {
-                    // ToInt32 cuts the pointer to 32 bits, which limits this code to a 32-bit
-                    // process.
-                    itemData = (OTSItemData)Marshal.PtrToStructure(new IntPtr(pItemData.ToInt32() + (i * iSizeOfStructure)), typeof(OTSItemData));
+                    itemData = (OTSItemData)Marshal.PtrToStructure(new IntPtr(pItemData.ToInt64() + (i * iSizeOfStructure)), typeof(OTSItemData));
                     NamespaceElement element = m_namespaceRoot.GetElementFromArray(itemData.m_object.m_userData);
                     if (element != null)
                     {
