@@ -567,12 +567,11 @@ namespace TeldaVia.OpcServer
                 // counter counts only value nodes left unrefreshed. counterAll also includes
                 // leftover error nodes.
                 int counter = 0, counterAll = 0;
-                ValueNode valueNode;
 
                 MyTrace.WriteLine("UpdateThread: Setzte BAD Quality für " + checkList.Count.ToString(CultureInfo.CurrentCulture) + " Werte");
                 foreach (GenericNode node in checkList.Values)
                 {
-                    valueNode = node as ValueNode;
+                    ValueNode valueNode = node as ValueNode;
                     if (valueNode != null)
                     {
                         valueNode.SetValue(valueNode.Value, Calrito.OPCToolbox.Server.EnumQuality.BAD);

@@ -7,6 +7,7 @@ namespace TeldaVia.OpcServer
     using System.Linq;
     using System.Threading;
     using System.Windows.Forms;
+    using Application = System.Windows.Forms.Application;
 
     using Calrito.OPCToolbox.Server;
     using Calrito.OPCToolbox;

@@ -99,6 +99,10 @@ namespace TeldaVia.OpcServer
                     MessageBox.Show(e.Source + ": " + e.Message);
                     throw;
                 }
+                catch (System.PlatformNotSupportedException)
+                {
+                    // Plattform ohne Zugriffsrechte (z.B. Mono): das Verzeichnis ist angelegt
+                }
                 finally
                 {
                     Monitor.Exit(obj);
