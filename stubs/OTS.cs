@@ -237,6 +237,22 @@ namespace Calrito.OPCToolbox.Server
             return EnumResultCode.S_OK;
         }
 
+        /// <summary>
+        /// The answer of a completed request, taken out of the runtime; null while not completed.
+        /// </summary>
+        internal static ValueQT TakeCompleted(IntPtr requestHandle)
+        {
+            lock (s_lock)
+            {
+                ValueQT value;
+                if (s_completed.TryGetValue(requestHandle, out value))
+                {
+                    s_completed.Remove(requestHandle);
+                }
+                return value;
+            }
+        }
+
         internal static uint OTSAddProperty(IntPtr hList, int propertyID)
         {
             lock (s_lock)

@@ -281,14 +281,7 @@ namespace Calrito.OPCToolbox.Server
             uint result = s_callbacks.m_handleReadRequests(requests.Length, requests);
             for (int i = 0; i < requests.Length; i++)
             {
-                ValueQT value;
-                lock (s_lock)
-                {
-                    if (s_completed.TryGetValue(requests[i].m_requestHandle, out value))
-                    {
-                        s_completed.Remove(requests[i].m_requestHandle);
-                    }
-                }
+                ValueQT value = TakeCompleted(requests[i].m_requestHandle);
                 if (value == null)
                 {
                     answer.Append(elements[i].Data.m_itemID).Append("\tnot completed\n");
@@ -369,10 +362,7 @@ namespace Calrito.OPCToolbox.Server
             finally
             {
                 Marshal.FreeCoTaskMem(values[0].m_value);
-                lock (s_lock)
-                {
-                    s_completed.Remove(requests[0].m_requestHandle);
-                }
+                TakeCompleted(requests[0].m_requestHandle);
             }
         }
 

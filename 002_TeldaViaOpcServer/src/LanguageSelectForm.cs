@@ -25,7 +25,7 @@ namespace TeldaVia.OpcServer
         private void btnOK_Click(object sender, EventArgs e)
         {
             MySettings.Default.Language = ((CultureListItem)cmbLanguage.SelectedItem).CI;
-            DialogResult = DialogResult.OK;
+            Close();
         }
 
         private void InitializeComponent()

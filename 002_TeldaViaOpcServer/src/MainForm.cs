@@ -1196,13 +1196,13 @@ namespace TeldaVia.OpcServer
         private void help_Click(object sender, EventArgs e)
         {
             string exeName = Application.ExecutablePath;
-            string exeExt = exeName.Substring(exeName.LastIndexOf("\\") + 1);
+            string exeExt = exeName.Substring(exeName.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
             // Drops the last four characters, meaning ".exe". "OpcServer.exe" becomes "OpcServer",
             // and the help file opened is "OpcServer-<LanguageXml>.pdf" next to the executable.
             string exeNameNoExt = exeExt.Substring(0, exeExt.Length - 4);
             try
             {
-                Process.Start(Application.StartupPath + "\\" + exeNameNoExt + "-" + MySettings.Default.LanguageXml + ".pdf");
+                Process.Start(Application.StartupPath + System.IO.Path.DirectorySeparatorChar + exeNameNoExt + "-" + MySettings.Default.LanguageXml + ".pdf");
             }
             catch (System.ComponentModel.Win32Exception ex)
             {
