@@ -579,11 +579,13 @@ namespace TeldaVia.OpcServer
             // 
             resources.ApplyResources(this.writeValueToolStripMenuItem, "writeValueToolStripMenuItem");
             this.writeValueToolStripMenuItem.Name = "writeValueToolStripMenuItem";
+            this.writeValueToolStripMenuItem.Click += new System.EventHandler(this.writeValue_Click);
             // 
             // readValueToolStripMenuItem
             // 
             resources.ApplyResources(this.readValueToolStripMenuItem, "readValueToolStripMenuItem");
             this.readValueToolStripMenuItem.Name = "readValueToolStripMenuItem";
+            this.readValueToolStripMenuItem.Click += new System.EventHandler(this.readValue_Click);
             // 
             // settingsToolStripMenuItem
             // 

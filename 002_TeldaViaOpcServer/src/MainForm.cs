@@ -70,6 +70,11 @@ namespace TeldaVia.OpcServer
         /// </summary>
         private void MainForm_Load(object sender, EventArgs e)
         {
+            // Mono raises Load once more when ShowInTaskbar below recreates the window handle.
+            if (me == this)
+            {
+                return;
+            }
             me = this;
 
             // Element 0 is the executable path, so Length > 1 means at least one argument was
