@@ -42,6 +42,7 @@ namespace TeldaVia.OpcServer
         string data;
         Thread readAsyncThread;
         Thread writeAsyncThread;
+        WebException readException;
 
         #endregion Member
 
@@ -437,6 +438,7 @@ namespace TeldaVia.OpcServer
                     readComplete = new AutoResetEvent(false);
                     //data leeren (für den nächsten Vorgang)
                     data = "";
+                    readException = null;
                     //Thread neu erstellen wenn er bereits einmal gestartet wurde
                     if (readAsyncThread.ThreadState != ThreadState.Running && readAsyncThread.ThreadState != ThreadState.Unstarted)
                         readAsyncThread = new Thread(ReadSync);
@@ -447,7 +449,11 @@ namespace TeldaVia.OpcServer
                         readAsyncThread.Start(new object[] { address, sessionId + " " + getRequest });
                         if (readComplete.WaitOne(20000, false) == true)
                         {
-                            //der Lesethread hat die Daten erfolgreich abgerufen
+                            //der Lesethread hat die Daten abgerufen oder ist am Gerät gescheitert
+                            if (readException != null)
+                            {
+                                throw readException;
+                            }
                             string fehlerText = "";
 
                             Match match = regexLogon.Match(data);
@@ -570,8 +576,10 @@ namespace TeldaVia.OpcServer
             {
                 readComplete.Set();
             }
-            catch (WebException)
+            catch (WebException e)
             {
+                readException = e;
+                readComplete.Set();
             }
         }
 
