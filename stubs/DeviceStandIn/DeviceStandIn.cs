@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -16,7 +17,7 @@ namespace TeldaVia.DeviceStandIn
     public class DeviceStandIn
     {
         private const RegexOptions Singleline = RegexOptions.Singleline;
-        private readonly HttpListener listener = new HttpListener();
+        private readonly TcpListener listener;
         private readonly string user;
         private readonly string password;
         private readonly string stateFile;
@@ -29,7 +30,7 @@ namespace TeldaVia.DeviceStandIn
             this.user = user;
             this.password = password;
             this.stateFile = stateFile;
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener = new TcpListener(IPAddress.Loopback, port);
         }
 
         public static void Main(string[] args)
@@ -50,7 +51,7 @@ namespace TeldaVia.DeviceStandIn
 
         public void Stop()
         {
-            listener.Close();
+            listener.Stop();
         }
 
         /// <summary>
@@ -64,47 +65,87 @@ namespace TeldaVia.DeviceStandIn
             }
         }
 
+        /// <summary>
+        /// Serves one HTTP request a connection: request line, headers, body, then the answer.
+        /// </summary>
         private void Serve()
         {
-            while (listener.IsListening)
+            while (true)
             {
-                HttpListenerContext context;
+                TcpClient client;
                 try
                 {
-                    context = listener.GetContext();
+                    client = listener.AcceptTcpClient();
                 }
                 catch (Exception)
                 {
                     return;
                 }
-                string answer;
-                try
+                using (client)
                 {
-                    answer = Answer(context.Request);
+                    try
+                    {
+                        NetworkStream stream = client.GetStream();
+                        StreamReader reader = new StreamReader(stream, Encoding.UTF8);
+                        string[] request = reader.ReadLine().Split(' ');
+                        int length = 0;
+                        for (string header = reader.ReadLine(); !string.IsNullOrEmpty(header); header = reader.ReadLine())
+                        {
+                            if (header.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
+                            {
+                                length = int.Parse(header.Substring(15).Trim());
+                            }
+                            if (header.StartsWith("Expect: 100-continue", StringComparison.OrdinalIgnoreCase))
+                            {
+                                Write(stream, "HTTP/1.1 100 Continue\r\n\r\n");
+                            }
+                        }
+                        char[] body = new char[length];
+                        int read = 0;
+                        while (read < length)
+                        {
+                            read += reader.Read(body, read, length - read);
+                        }
+                        string answer = Answer(request[0], new Uri("http://127.0.0.1" + request[1]), new string(body, 0, read));
+                        Write(stream, "HTTP/1.1 200 OK\r\nContent-Type: text/html; charset=utf-8\r\nContent-Length: " + Encoding.UTF8.GetByteCount(answer) + "\r\nConnection: close\r\n\r\n" + answer);
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
-                catch (Exception e)
-                {
-                    answer = e.Message;
-                }
-                byte[] body = Encoding.UTF8.GetBytes(answer);
-                context.Response.ContentType = "text/html; charset=utf-8";
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
             }
         }
 
-        private string Answer(HttpListenerRequest request)
+        private static void Write(Stream stream, string text)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(text);
+            stream.Write(bytes, 0, bytes.Length);
+        }
+
+        private static string Query(Uri url, string name)
+        {
+            foreach (string pair in url.Query.TrimStart('?').Split('&'))
+            {
+                if (pair.StartsWith(name + "=", StringComparison.Ordinal))
+                {
+                    return Uri.UnescapeDataString(pair.Substring(name.Length + 1).Replace('+', ' '));
+                }
+            }
+            return null;
+        }
+
+        private string Answer(string method, Uri url, string body)
         {
             string state = File.ReadAllText(stateFile, Encoding.UTF8);
-            string script = request.Url.AbsolutePath;
-            string session = request.QueryString["sessionkey"];
+            string script = url.AbsolutePath;
+            string session = Query(url, "sessionkey");
             if (script == "/")
             {
                 return "<html><body><h1>" + Regex.Match(state, "<name>([^<]*)</name>").Groups[1].Value + "</h1></body></html>";
             }
             if (script == "/cgi-bin/logon.html")
             {
-                if ((request.QueryString["name"] != user) || (request.QueryString["passwort"] != password))
+                if ((Query(url, "name") != user) || (Query(url, "passwort") != password))
                 {
                     return "<logon_error>wrong user or password</logon_error>";
                 }
@@ -123,9 +164,8 @@ namespace TeldaVia.DeviceStandIn
                 }
                 return "OK";
             }
-            if (request.HttpMethod == "POST")
+            if (method == "POST")
             {
-                string body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
                 session = body.Substring(0, Math.Max(0, body.IndexOf(' ')));
                 answers[script] = Known(session) ? DataPoint(script, body.Substring(body.IndexOf(' ') + 1), session, state) : "<logon_error>unknown session</logon_error>";
                 return answers[script];
@@ -142,7 +182,7 @@ namespace TeldaVia.DeviceStandIn
                     return "<logon_error>unknown session</logon_error>";
                 }
                 // type 1 is every current value: the device leaves out the acyclic ones.
-                if (request.QueryString["type"] == "1")
+                if (Query(url, "type") == "1")
                 {
                     state = Regex.Replace(state, @"<index>\d+</index>\s*<properties>((?!</properties>).)*<cyclic>acyclic</cyclic>.*?</properties>", "", Singleline);
                 }

@@ -31,7 +31,8 @@ namespace TeldaVia.OpcServer.Tests
 
         /// <summary>
         /// Runs the action while each modal dialog it opens is handed to answer and closed with
-        /// the result answer gives; returns the captions of the dialogs seen.
+        /// the result answer gives; returns the captions of the dialogs seen. An assertion that
+        /// fails inside answer would leave the dialog open: answer only collects.
         /// </summary>
         public static List<string> Answering(Action action, Func<Form, DialogResult> answer)
         {
@@ -47,10 +48,16 @@ namespace TeldaVia.OpcServer.Tests
             {
                 foreach (Form form in new List<Form>(EnumerateForms()))
                 {
-                    if (!known.Contains(form) && form.Visible && !seen.Contains(form.Text + "#" + form.GetHashCode()))
+                    try
                     {
-                        seen.Add(form.Text + "#" + form.GetHashCode());
-                        form.DialogResult = answer(form);
+                        if (!form.IsDisposed && !known.Contains(form) && form.Visible && !seen.Contains(form.Text + "#" + form.GetHashCode()))
+                        {
+                            seen.Add(form.Text + "#" + form.GetHashCode());
+                            form.DialogResult = answer(form);
+                        }
+                    }
+                    catch (ObjectDisposedException)
+                    {
                     }
                 }
             };
@@ -72,6 +79,18 @@ namespace TeldaVia.OpcServer.Tests
             {
                 yield return form;
             }
+        }
+
+        /// <summary>
+        /// Answers a file dialog as a user does: the file name typed in, then its Open or Save
+        /// button (Mono's dialog keeps both in private fields).
+        /// </summary>
+        public static DialogResult ChooseFile(FileDialog dialog, string path)
+        {
+            BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", flags).GetValue(dialog)).Text = path;
+            ((Button)typeof(FileDialog).GetField("openSaveButton", flags).GetValue(dialog)).PerformClick();
+            return DialogResult.OK;
         }
 
         /// <summary>
