@@ -79,8 +79,14 @@ namespace Calrito.OPCToolbox.Server
                 byte[] body = Encoding.UTF8.GetBytes((EnumResultCode.SUCCEEDED(result) ? "OK" : "ERROR") + " 0x" + result.ToString("X8", CultureInfo.InvariantCulture) + "\n" + answer);
                 context.Response.StatusCode = EnumResultCode.SUCCEEDED(result) ? 200 : 400;
                 context.Response.ContentType = "text/plain; charset=utf-8";
+                context.Response.ContentLength64 = body.Length;
                 context.Response.OutputStream.Write(body, 0, body.Length);
                 context.Response.Close();
+                if (context.Request.Url.AbsolutePath.Trim('/') == "shutdown")
+                {
+                    // The request is answered before the program closes: it may end the process.
+                    s_callbacks.m_shutdown();
+                }
             }
         }
 
@@ -105,7 +111,7 @@ namespace Calrito.OPCToolbox.Server
             }
             if (action == "shutdown")
             {
-                return s_callbacks.m_shutdown();
+                return EnumResultCode.S_OK;
             }
             IntPtr client = new IntPtr(long.Parse(query["client"] ?? "0", CultureInfo.InvariantCulture));
             if ((action == "logon") || (action == "logoff") || (action == "disconnect"))
