@@ -54,6 +54,7 @@ namespace TeldaVia.OpcServer.Tests
             Project.CurrentProject.Devices.Add(device);
             string path = Path.Combine(Path.GetTempPath(), "plant" + Port + ".opc");
             Project.SaveProject(Project.CurrentProject, path);
+            device.Dispose();
             return path;
         }
 
@@ -109,6 +110,12 @@ namespace TeldaVia.OpcServer.Tests
             if (Form != null)
             {
                 ProgramTests.CloseMainForm(Form);
+            }
+            // A device still logged on logs off in its finalizer, and under Mono an HTTP request
+            // from the finalizer blocks the unloading of the test domain.
+            foreach (Device device in Project.CurrentProject.Devices)
+            {
+                device.Dispose();
             }
             Device.Stop();
             MySettings.Default.LastActiveProject = "";

@@ -83,12 +83,22 @@ namespace TeldaVia.OpcServer.Tests
             File.WriteAllText(AppData + "/settings.xml", "<Settings><FirstStart>true</FirstStart><LanguageXml>en</LanguageXml><OpenOnStartUp>None</OpenOnStartUp></Settings>");
             using (Process process = Run(""))
             {
-                Assert.True(Ui.WaitFor(() => Trace().Contains("Toolkit initialisiert"), 60000), Trace());
-                using (WebClient client = new WebClient())
+                try
                 {
-                    Assert.StartsWith("OK", client.DownloadString("http://127.0.0.1:8082/shutdown"));
+                    Assert.True(Ui.WaitFor(() => Trace().Contains("Toolkit initialisiert"), 60000), Trace());
+                    using (WebClient client = new WebClient())
+                    {
+                        Assert.StartsWith("OK", client.DownloadString("http://127.0.0.1:8082/shutdown"));
+                    }
+                    Assert.True(process.WaitForExit(30000));
                 }
-                Assert.True(process.WaitForExit(30000));
+                finally
+                {
+                    if (!process.HasExited)
+                    {
+                        process.Kill();
+                    }
+                }
             }
             Assert.Contains("TeldaVia OPC Server beendet", Trace());
             Assert.Equal("Interactive User", RunAs());

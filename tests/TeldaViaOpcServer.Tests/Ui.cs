@@ -11,6 +11,20 @@ namespace TeldaVia.OpcServer.Tests
     /// </summary>
     static class Ui
     {
+        static Ui()
+        {
+            // Mono still hands messages to the windows of forms that earlier tests closed; the
+            // ObjectDisposedException that raises would make it exit the application, closing
+            // the form under test. Any other exception fails the test that pumped it.
+            Application.ThreadException += (sender, e) =>
+            {
+                if (!(e.Exception is ObjectDisposedException))
+                {
+                    throw e.Exception;
+                }
+            };
+        }
+
         public static T Get<T>(object owner, string field)
         {
             return (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
