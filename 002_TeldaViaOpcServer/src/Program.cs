@@ -176,6 +176,7 @@ namespace TeldaVia.OpcServer
             {
                 // Sprache setzen
                 Thread.CurrentThread.CurrentUICulture = MySettings.Default.Language;
+                CultureInfo.DefaultThreadCurrentUICulture = MySettings.Default.Language;
                 try
                 {
                     Application.Run(new MainForm());

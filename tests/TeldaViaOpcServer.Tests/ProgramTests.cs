@@ -1,7 +1,10 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Net;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using Toolbox = Calrito.OPCToolbox.Server.Application;
@@ -169,22 +172,67 @@ namespace TeldaVia.OpcServer.Tests
             }
         }
 
+        /// <summary>
+        /// The next start is Program.Main in this process; its window closes once the status bar
+        /// shows the Ready text that the device's thread sets, or after 15 s.
+        /// </summary>
         [Fact]
         public void LanguageMenuSavesTheChoiceForTheNextStart()
         {
             MySettings.Default.LanguageXml = "de";
-            MainForm form = OpenMainForm();
-            try
+            using (Plant plant = new Plant(8103, false))
             {
-                ToolStripMenuItem language = Ui.Get<ToolStripMenuItem>(form, "languageToolStripMenuItem");
-                Assert.Equal(2, language.DropDownItems.Count);
-                Assert.Single(Ui.Answering(() => language.DropDownItems[1].PerformClick(), dialog => DialogResult.OK));
-                Assert.Equal("en", MySettings.Default.LanguageXml);
-                Assert.Contains("<LanguageXml>en</LanguageXml>", File.ReadAllText(Program.CommonAppDataPath + "/settings.xml"));
-            }
-            finally
-            {
-                CloseMainForm(form);
+                MySettings.Default.LastActiveProject = plant.SaveProject();
+                MainForm form = OpenMainForm();
+                try
+                {
+                    ToolStripMenuItem language = Ui.Get<ToolStripMenuItem>(form, "languageToolStripMenuItem");
+                    Assert.Equal(2, language.DropDownItems.Count);
+                    Assert.Single(Ui.Answering(() => language.DropDownItems[1].PerformClick(), dialog => DialogResult.OK));
+                    Assert.Equal("en", MySettings.Default.LanguageXml);
+                    Assert.Contains("<LanguageXml>en</LanguageXml>", File.ReadAllText(Program.CommonAppDataPath + "/settings.xml"));
+                }
+                finally
+                {
+                    CloseMainForm(form);
+                }
+
+                CultureInfo culture = Thread.CurrentThread.CurrentUICulture;
+                string ready = Properties.Resources.ResourceManager.GetString("ToolStripStatusDefault", new CultureInfo("en"));
+                string status = null;
+                DateTime end = DateTime.Now.AddSeconds(15);
+                using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
+                {
+                    timer.Interval = 100;
+                    timer.Tick += (sender, e) =>
+                    {
+                        foreach (Form open in Application.OpenForms)
+                        {
+                            if (open is MainForm && open != form)
+                            {
+                                status = Ui.Get<ToolStripStatusLabel>(open, "toolStripStatusLabel").Text;
+                                if (status == ready || DateTime.Now > end)
+                                {
+                                    timer.Stop();
+                                    open.Close();
+                                }
+                                break;
+                            }
+                        }
+                    };
+                    timer.Start();
+                    try
+                    {
+                        typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+                    }
+                    finally
+                    {
+                        MyOpcServer.InitNamespace = false;
+                        CultureInfo.DefaultThreadCurrentUICulture = null;
+                        Thread.CurrentThread.CurrentUICulture = culture;
+                    }
+                }
+                Assert.Equal("Ready", status);
             }
         }
 
