@@ -475,11 +475,15 @@ namespace Calrito.OPCToolbox.Server
         /// Called by the toolkit to close the application.
         /// </summary>
         /// <returns>
-        /// The result of the user's shutdown function.
+        /// The result of the user's shutdown function, or E_FAIL when none is set.
         /// </returns>
         internal static uint Shutdown()
         {
-            // Throws if no ShutdownFunction was ever assigned, because m_shutdown is still null.
+            // Without a ShutdownFunction the application cannot close on request.
+            if (m_shutdown == null)
+            {
+                return EnumResultCode.E_FAIL;
+            }
             return m_shutdown();
         }
         #endregion

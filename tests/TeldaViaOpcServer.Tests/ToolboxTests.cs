@@ -197,6 +197,8 @@ namespace TeldaVia.OpcServer.Tests
         [Fact]
         public void ShutdownCallsTheShutdownFunction()
         {
+            Application.m_shutdown = null;
+            Assert.Equal(EnumResultCode.E_FAIL, Application.Shutdown());
             bool called = false;
             Application.ShutdownFunction = () => { called = true; return EnumResultCode.S_OK; };
             Assert.Equal(EnumResultCode.S_OK, Application.Shutdown());
