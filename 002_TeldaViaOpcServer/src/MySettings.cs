@@ -123,6 +123,11 @@ namespace TeldaVia.OpcServer
 			{
 				MyTrace.WriteLine("IOException (MySettings.Load): " + e.ToString() + ", " + e.Message + ", " + e.Source);
 			}
+			catch (Exception e) when (e is InvalidOperationException || e is XmlException)
+			{
+				// A damaged file keeps the defaults; it is overwritten at the next save.
+				MyTrace.WriteLine("Exception (MySettings.Load): " + e.ToString() + ", " + e.Message + ", " + e.Source);
+			}
 		}
 		
 		/// <summary>

@@ -62,6 +62,10 @@ namespace TeldaVia.OpcServer
 						// Rotation runs before each line, so the new line goes to the fresh file
 						// after a switch.
 						RotateTrace();
+						if (!traceActive)
+						{
+							return;
+						}
 						NumberFormatInfo nfi = ((CultureInfo)CultureInfo.CurrentCulture.Clone()).NumberFormat;
 						nfi.NumberDecimalDigits = 3;
 						// Each line holds a time with milliseconds, private memory in bytes,
@@ -85,8 +89,12 @@ namespace TeldaVia.OpcServer
 		}
 		internal static void CloseTrace()
 		{
-			traceWriter.Close();
-			traceWriter.Dispose();
+			// The writer is null when tracing is off or Init could not open the file.
+			if (traceWriter != null)
+			{
+				traceWriter.Close();
+				traceWriter.Dispose();
+			}
 		}
 		
 		static private void RotateTrace()
@@ -99,6 +107,8 @@ namespace TeldaVia.OpcServer
 				if (tf.Exists && tf.Length > 256 * 1024)
 				{
 					traceWriter.Close();
+					// Tracing pauses until Init has opened the writer again.
+					traceActive = false;
 					FileInfo bakFile = new FileInfo(traceFile + ".bak");
 					if (bakFile.Exists)
 					{
@@ -109,7 +119,7 @@ namespace TeldaVia.OpcServer
 					Init();
 				}
 			}
-			catch (IOException e)
+			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
 			{
 				try
 				{
@@ -120,6 +130,11 @@ namespace TeldaVia.OpcServer
 				}
 				catch (IOException) // catch no exception, but avoid unhandled exception
 				{ }
+				// The file could not be moved: the writer goes on at the original path.
+				if (!traceActive)
+				{
+					Init();
+				}
 			}
 		}
 	}

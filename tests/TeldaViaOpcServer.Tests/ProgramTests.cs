@@ -83,6 +83,8 @@ namespace TeldaVia.OpcServer.Tests
                 Directory.Delete(AppData, true);
             }
             Directory.CreateDirectory(AppData);
+            File.WriteAllText(AppData + "/settings.xml", "<Settings><FirstStart>tr");
+            MySettings.Load();
             File.WriteAllText(AppData + "/settings.xml", "<Settings><FirstStart>true</FirstStart><LanguageXml>en</LanguageXml><OpenOnStartUp>None</OpenOnStartUp></Settings>");
             using (Process process = Run(""))
             {
@@ -117,6 +119,7 @@ namespace TeldaVia.OpcServer.Tests
             }
             Assert.Equal("Interactive User", RunAs());
             Assert.Contains("Gestartet mit Parameter", Trace());
+            File.WriteAllText(AppData + "/settings.xml", "<Settings><Trace>false</Trace></Settings>");
             using (Process process = Run("/unregserver /remove"))
             {
                 Assert.True(process.WaitForExit(30000));
@@ -267,6 +270,22 @@ namespace TeldaVia.OpcServer.Tests
             }
             Assert.True(File.Exists(trace + ".bak"));
             Assert.True(new FileInfo(trace).Length < 256 * 1024);
+
+            // The trace cannot be moved aside: it goes on in the same file.
+            File.Delete(trace + ".bak");
+            Directory.CreateDirectory(trace + ".bak");
+            try
+            {
+                for (int i = 0; i < 3000; i++)
+                {
+                    MyTrace.WriteLine(new string('y', 100));
+                }
+                Assert.True(new FileInfo(trace).Length > 256 * 1024);
+            }
+            finally
+            {
+                Directory.Delete(trace + ".bak");
+            }
         }
     }
 }
