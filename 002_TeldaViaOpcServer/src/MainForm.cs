@@ -263,6 +263,12 @@ namespace TeldaVia.OpcServer
                                         MessageBoxButtons.OK,
                                         MessageBoxIcon.Information);
                 }
+                // As with New, only Yes saves; No discards the changes.
+                if (Project.CurrentProject.Unsaved && RtlAwareMessageBox.Show(Properties.Resources.MsgBoxWarningUnsavedText,
+                        Properties.Resources.MsgBoxWarningUnsavedCaption, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                {
+                    SaveProject(false);
+                }
                 LoadProject(openFileDialog.FileName);
                 SetRestartTooltip();
             }
@@ -274,9 +280,11 @@ namespace TeldaVia.OpcServer
         /// <param name="filename">Dateiname</param>
         private void LoadProject(string filename)
         {
-            // The tree, the remembered file and the namespace are only touched after a successful
-            // load. An IOException is only traced. The UI is refreshed in every case.
+            // The tree, the remembered file, the namespace and the devices of the project open
+            // until now are only touched after a successful load. An IOException is only traced.
+            // The UI is refreshed in every case.
             bool loaded = false;
+            Project oldProject = Project.CurrentProject;
             
             try
             {
@@ -292,9 +300,21 @@ namespace TeldaVia.OpcServer
             {
                 MyTrace.WriteLine("IOException (MainForm.LoadProject): " + ex.ToString() + ", " + ex.Message + ", " + ex.Source);
             }
+            catch (InvalidOperationException ex)
+            {
+                // A damaged project file
+                MyTrace.WriteLine("LoadProject: " + filename + " " + ex.Message);
+                RtlAwareMessageBox.Show(ex.Message, Resources.MsgBoxErrorCaption, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
             
             if (loaded == true)
             {
+                // The devices of the project open until now are no longer part of it.
+                foreach (Device device in oldProject.Devices)
+                {
+                    device.Stop();
+                }
+
                 deviceTreeView.Nodes.Clear();
 
                 TreeNode tn;
@@ -838,9 +858,12 @@ namespace TeldaVia.OpcServer
             {
                 Project.SaveProject(Project.CurrentProject, Project.CurrentProject.FileName);
             }
-            catch (System.IO.IOException ex)
+            catch (Exception ex) when (ex is System.IO.IOException || ex is UnauthorizedAccessException)
             {
+                // The project stays unsaved, and the user is told why.
                 MyTrace.WriteLine("IOException (MainForm.SaveProject): " + ex.ToString() + ", " + ex.Message + ", " + ex.Source);
+                RtlAwareMessageBox.Show(ex.Message, Resources.MsgBoxErrorCaption, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
             }
             Project.CurrentProject.Unsaved = false;
             SetWindowTitle();

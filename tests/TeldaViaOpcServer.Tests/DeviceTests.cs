@@ -269,6 +269,12 @@ namespace TeldaVia.OpcServer.Tests
                 File.Delete(path);
                 Ui.Click(plant.Form, "saveToolStripButton");
                 Assert.Contains("<Port>8096</Port>", File.ReadAllText(path));
+                Project.CurrentProject.Unsaved = true;
+                using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.None))
+                {
+                    Assert.Equal(new[] { Resources.MsgBoxErrorCaption }, Ui.Answering(() => Ui.Click(plant.Form, "saveToolStripButton"), Ok));
+                }
+                Assert.True(Project.CurrentProject.Unsaved);
                 string other = Path.Combine(Path.GetTempPath(), "saved-as.opc");
                 File.Delete(other);
                 Ui.Answering(() => Ui.Click(plant.Form, "saveAsToolStripMenuItem1"), dialog => Ui.ChooseFile(Ui.Get<SaveFileDialog>(plant.Form, "saveFileDialog"), other));
@@ -293,6 +299,20 @@ namespace TeldaVia.OpcServer.Tests
                 Assert.Equal(EnumResultCode.S_OK, Calrito.OPCToolbox.Server.Application.NamespaceRoot.QueryNamespaceElementData("Anlage 1|Dosieranlage|Mischer|Sollwert|Sollwert", out element));
                 Assert.True(plant.TheDevice.IsRunning());
                 Assert.Equal(path, MySettings.Default.LastActiveProject);
+
+                // A damaged file leaves the open project running; another project stops its
+                // devices, and unsaved changes are asked for first.
+                Device first = plant.TheDevice;
+                string damaged = Path.Combine(Path.GetTempPath(), "damaged.opc");
+                File.WriteAllText(damaged, "<Project><Devices>");
+                Func<string, Func<Form, DialogResult>> open = file => dialog => dialog.Text == Resources.MsgBoxWarningUnsavedCaption ? DialogResult.No : dialog.Text == Resources.MsgBoxNamespaceInitCaption || dialog.Text == Resources.MsgBoxErrorCaption ? DialogResult.OK : Ui.ChooseFile(Ui.Get<OpenFileDialog>(plant.Form, "openFileDialog"), file);
+                Assert.Contains(Resources.MsgBoxErrorCaption, Ui.Answering(() => Ui.Click(plant.Form, "openToolStripButton"), open(damaged)));
+                Assert.Same(first, plant.TheDevice);
+                Assert.True(first.IsRunning());
+                Project.CurrentProject.Unsaved = true;
+                Assert.Contains(Resources.MsgBoxWarningUnsavedCaption, Ui.Answering(() => Ui.Click(plant.Form, "openToolStripButton"), open(path)));
+                Assert.False(first.IsRunning());
+                Assert.True(plant.TheDevice.IsRunning());
                 ProgramTests.CloseMainForm(plant.Form);
 
                 MySettings.Default.OpenOnStartUp = "Selected";
