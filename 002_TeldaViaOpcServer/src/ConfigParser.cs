@@ -52,8 +52,8 @@ namespace TeldaVia.OpcServer
                     offset = end1 + tag.Length + 3;
                     return new MyMatch(tag, data.Substring(closetag + 1, end1 - closetag - 1), true);
                 }
-                // find closing element without /
-                int end2 = data.IndexOf("<" + tag + ">", opentag + tag.Length);
+                // find closing element without /, after the opening tag
+                int end2 = data.IndexOf("<" + tag + ">", closetag + 1);
                 if (end2 > 0)
                 {
                     offset = end2 + tag.Length + 2;

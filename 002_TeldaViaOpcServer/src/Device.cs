@@ -321,6 +321,7 @@ namespace TeldaVia.OpcServer
             // take the request off the queue and process them, write the results into the request object
             GenericNode genericNode = null;
             int numRequests = 0;
+            int deviceRetried = 0;
             ValueNode valueNode;
             byte quality;
             string content;
@@ -371,13 +372,21 @@ namespace TeldaVia.OpcServer
                                 try
                                 {
                                     content = hda.GetDP(valueNode.GetPath);
+                                    deviceRetried = 0;
                                 }
                                 catch (LogOnErrorException)
                                 {
                                     // The node was dequeued above, so this puts it back at the end
-                                    // of the read queue. Meanwhile the value is reported as
+                                    // of the read queue after a 200 ms pause. After 10 logon
+                                    // failures in a row the read is given up; any successful read
+                                    // resets the count. Meanwhile the value is reported as
                                     // UNCERTAIN.
-                                    RequestRead(valueNode);
+                                    System.Threading.Thread.Sleep(200);
+                                    if (++deviceRetried < 10)
+                                    {
+                                        RequestRead(valueNode);
+                                        numRequests = QueueCount;
+                                    }
                                     quality = EnumQuality.UNCERTAIN;
                                 }
                                 catch (DeviceFailureException)
@@ -563,6 +572,7 @@ namespace TeldaVia.OpcServer
                 MyTrace.WriteLine("UpdateThread: Aktualisiere OPC Werte");
 
                 UpdateAllRecurse(device.nodes, checkList);
+                device.Dispose();
 
                 // counter counts only value nodes left unrefreshed. counterAll also includes
                 // leftover error nodes.
@@ -967,7 +977,11 @@ namespace TeldaVia.OpcServer
 
                 if (disposing)
                 {
-                    // Dispose managed resources here
+                    // Dispose managed resources here, once the read thread has left its loop
+                    if (readThread != null)
+                    {
+                        readThread.Join();
+                    }
                     ExitThreadEvent.Close();
                     NewItemEvent.Close();
 

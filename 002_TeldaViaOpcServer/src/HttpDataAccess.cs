@@ -43,6 +43,7 @@ namespace TeldaVia.OpcServer
         Thread readAsyncThread;
         Thread writeAsyncThread;
         WebException readException;
+        WebException writeException;
 
         #endregion Member
 
@@ -176,7 +177,7 @@ namespace TeldaVia.OpcServer
             {
                 lock (webClient)
                 {
-                    Stream stream = webClient.OpenRead(GetURL(LOGON) + "?name=" + user + "&passwort=" + password);
+                    Stream stream = webClient.OpenRead(GetURL(LOGON) + "?name=" + Uri.EscapeDataString(user) + "&passwort=" + Uri.EscapeDataString(password));
                     using (StreamReader streamReader = new StreamReader(stream))
                     {
                         string response = streamReader.ReadToEnd();
@@ -357,6 +358,7 @@ namespace TeldaVia.OpcServer
 
                     //AutoResetEvent zum warten
                     writeComplete = new AutoResetEvent(false);
+                    writeException = null;
                     if (writeAsyncThread.ThreadState != ThreadState.Running && writeAsyncThread.ThreadState != ThreadState.Unstarted)
                         writeAsyncThread = new Thread(WriteSync);
 
@@ -369,7 +371,11 @@ namespace TeldaVia.OpcServer
                         writeAsyncThread.Start(new object[] { address, sessionId + " " + setRequest + hash });
                         if (writeComplete.WaitOne(20000, false) == true)
                         {
-                            //der Schreibthread hat die Daten erfolgreich gesendet
+                            //der Schreibthread hat die Daten gesendet oder ist am Gerät gescheitert
+                            if (writeException != null)
+                            {
+                                throw writeException;
+                            }
                             Match match = regexLogon.Match(data);
                             if (match.Success)
                             {
@@ -532,12 +538,14 @@ namespace TeldaVia.OpcServer
             catch (ThreadAbortException)
             {
             }
-            catch (WebException)
+            catch (WebException e)
             {
+                writeException = e;
             }
             catch (IOException e)
             {
                 MyTrace.WriteLine("HttpDataAccess: WriteSync " + e.ToString() + ", " + e.Message + ", " + e.Source);
+                writeException = new WebException(e.Message, e);
             }
             finally
             {
@@ -571,6 +579,8 @@ namespace TeldaVia.OpcServer
             catch (IOException e)
             {
                 MyTrace.WriteLine("HttpDataAccess: ReadSync " + e.ToString() + ", " + e.Message + ", " + e.Source);
+                readException = new WebException(e.Message, e);
+                readComplete.Set();
             }
             catch (ThreadAbortException)
             {

@@ -376,10 +376,10 @@ namespace TeldaVia.OpcServer.Tests
                 plant.Select("Temperatur");
                 Ui.Click(plant.Form, "readValueToolStripMenuItem");
                 Assert.True(Ui.WaitFor(() => 23.0.Equals(plant.Value("Temperatur").Value), 10000));
-                plant.Edit("Druck zu niedrig", "Filter verstopft");
+                plant.Edit("Druck zu niedrig", "Druck <> Soll");
                 plant.Select("Mischer");
                 Ui.Click(plant.Form, "gruppeLesenToolStripMenuItem");
-                Assert.True(Ui.WaitFor(() => plant.Error.Text == "Filter verstopft", 10000));
+                Assert.True(Ui.WaitFor(() => plant.Error.Text == "Druck <> Soll", 10000));
 
                 plant.Edit("<index>1</index><properties><name>Temperatur", "<index>9</index><properties><name>Temperatur");
                 plant.TheDevice.RequestRead(plant.Value("Temperatur"));
@@ -387,9 +387,14 @@ namespace TeldaVia.OpcServer.Tests
 
                 plant.TheDevice.Password = "falsch";
                 plant.Device.EndSessions();
+                int tries = 0;
+                plant.Value("Sollwert").UpdateEvent += (sender, e) => tries++;
                 plant.TheDevice.RequestRead(plant.Value("Sollwert"));
                 Assert.True(Ui.WaitFor(() => plant.Value("Sollwert").Quality == EnumQuality.UNCERTAIN, 10000));
+                Ui.Pump(5000);
+                Assert.InRange(tries, 1, 10);
                 plant.TheDevice.Password = "geheim";
+                plant.TheDevice.RequestRead(plant.Value("Sollwert"));
                 Assert.True(Ui.WaitFor(() => plant.Value("Sollwert").Quality == EnumQuality.GOOD, 10000));
 
                 plant.Device.Stop();
@@ -422,6 +427,15 @@ namespace TeldaVia.OpcServer.Tests
                 });
                 Assert.True(Ui.WaitFor(() => plant.Value("Temperatur").Quality == EnumQuality.BAD, 10000));
                 Assert.Contains("<istwert>215</istwert>", File.ReadAllText(plant.State));
+
+                plant.Device.Stop();
+                plant.Select("Sollwert");
+                Ui.Answering(() => Ui.Click(plant.Form, "writeValueToolStripMenuItem"), dialog =>
+                {
+                    ((WriteValueForm)dialog).NewValue = "14";
+                    return DialogResult.OK;
+                });
+                Assert.True(Ui.WaitFor(() => plant.Value("Sollwert").Quality == EnumQuality.COMM_FAILURE, 10000));
             }
         }
 
