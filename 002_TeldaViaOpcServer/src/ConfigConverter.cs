@@ -127,8 +127,7 @@ namespace TeldaVia.OpcServer
                     configNode.Device = device;
                 }
 
-                // Subtrees without their own "properties" are flattened into the current parent,
-                // which must therefore not be null.
+                // Subtrees without their own "properties" are flattened into the current level.
                 if (subnode.Data != "index" && subnode.Data != "properties" && subnode.Data != "system_nr")
                 {
                     if (subnode.DirectContains("properties"))
@@ -150,7 +149,7 @@ namespace TeldaVia.OpcServer
                     }
                     else if (subnode.HasChildren == true)
                         {
-                            RecurseConfig(subnode, parent, parent.Childs, device);
+                            RecurseConfig(subnode, parent, nodelist, device);
                         }
                 }
 
@@ -168,9 +167,12 @@ namespace TeldaVia.OpcServer
                     if (valueNode != null)
                     {
                         valueNode.Istwert = subnode.Child.Data;
-                        // If both "istwert" and "properties" follow one index, the same ValueNode
-                        // is added twice.
-                        parent.Values.Add(valueNode);
+                        // If both "istwert" and "properties" follow one index, the ValueNode is
+                        // added once.
+                        if (!parent.Values.Contains(valueNode))
+                        {
+                            parent.Values.Add(valueNode);
+                        }
                     }
                 }
 
@@ -189,7 +191,10 @@ namespace TeldaVia.OpcServer
                         {
                         }
 
-                        parent.Values.Add(valueNode);
+                        if (!parent.Values.Contains(valueNode))
+                        {
+                            parent.Values.Add(valueNode);
+                        }
                     }
                 }
 

@@ -185,6 +185,7 @@ namespace TeldaVia.OpcServer
                         AppId.SetValue("RunAs", "Interactive User");
                     }
                 }
+                AppId.Close();
             }
             catch (Exception)
             {

@@ -595,17 +595,23 @@ namespace TeldaVia.OpcServer
             else
             {
                 // Converts a scaled value to raw. At Dezimal 2, 3.5 becomes 350, stored as the
-                // string "350". A string input is parsed with the current culture's decimal
-                // separator.
-                double fnv = Convert.ToDouble(newValue, System.Globalization.CultureInfo.CurrentCulture);
+                // string "350"; the raw value is rounded to a whole number. A string input is
+                // parsed with the current culture's decimal separator.
+                double fnv = 0;
                 double holiges = Math.Pow(10, dezimal);
                 try
                 {
-                    Istwert = (fnv * holiges).ToString(System.Globalization.CultureInfo.CurrentCulture);
+                    fnv = Convert.ToDouble(newValue, System.Globalization.CultureInfo.CurrentCulture);
+                    Istwert = Math.Round(fnv * holiges).ToString(System.Globalization.CultureInfo.CurrentCulture);
                 }
                 catch (System.OverflowException OFex)
                 {
                     MyTrace.WriteLine("Overflow in SetFormattedValue, " + OFex.ToString() + ", " + OFex.Message + ", " + GetPath + ", " + fnv.ToString(System.Globalization.CultureInfo.CurrentCulture) + ", " + holiges.ToString(System.Globalization.CultureInfo.CurrentCulture));
+                    return false;
+                }
+                catch (Exception ex) when (ex is FormatException || ex is InvalidCastException)
+                {
+                    // A value that is no number leaves the raw value unchanged.
                     return false;
                 }
             }
