@@ -127,7 +127,7 @@ namespace Calrito.OPCToolbox.Server
             // constructor runs is lost.
             m_initData = new InitData();
             m_initData.m_versionOTS = Constants.OTS_VERSION_100;
-            m_initData.m_appType = 1;
+            m_initData.m_appType = EnumApplicationType.EXECUTABLE;
             m_initData.m_clsidDA = "{BCD4ED37-4B34-4214-89C9-4FBB9C98F78D}";
             m_initData.m_progIdDA = "Calrito.OPCToolbox.CS.NET.Smpl.Console.DA";
             m_initData.m_verIndProgIdDA = "Calrito.OPCToolbox.CS.NET Smpl.Console.DA.1";
@@ -506,7 +506,7 @@ namespace Calrito.OPCToolbox.Server
                 requests[i].m_requestHandle = aRequests[i].m_requestHandle;
                 requests[i].NamespaceElement = m_namespaceRoot.GetElementFromArray(aRequests[i].m_userData);
             }
-            Transaction transaction = (Transaction)m_creator.CreateTransaction(EnumTransactionType.READ, requests);
+            Transaction transaction = m_creator.CreateTransaction(EnumTransactionType.READ, requests);
             // The client key is taken from the first request only, so every request in a batch is
             // treated as coming from one client; an empty batch leaves it unset.
             if (count > 0)
@@ -552,7 +552,7 @@ namespace Calrito.OPCToolbox.Server
                 // Native quality is 16 bits, but only the low byte is kept.
                 requests[i].Value.Quality = (byte)aValues[i].m_quality;
             }
-            Transaction transaction = (Transaction)m_creator.CreateTransaction(EnumTransactionType.WRITE, requests);
+            Transaction transaction = m_creator.CreateTransaction(EnumTransactionType.WRITE, requests);
             if (count > 0)
             {
                 transaction.ClientKey = aRequests[0].m_clientHandle;
@@ -736,7 +736,7 @@ namespace Calrito.OPCToolbox.Server
 
         internal static uint DestroyNamespaceElement([In] OTSObjectData Data)
         {
-            // An unknown index is ignored and 0 is still returned.
+            // An unknown index is ignored and S_OK is still returned.
             NamespaceElement element = Application.m_namespaceRoot.GetElementFromArray(Data.m_userData);
             if (element != null)
             {
@@ -745,7 +745,7 @@ namespace Calrito.OPCToolbox.Server
                 element.ElementDestroyed();
                 Application.m_namespaceRoot.RemoveElementFromArray(element);
             }
-            return 0;
+            return EnumResultCode.S_OK;
         }
 
         /// <summary>
