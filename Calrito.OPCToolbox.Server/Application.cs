@@ -650,20 +650,20 @@ namespace Calrito.OPCToolbox.Server
                 {
                     // Lengths are cut to Int16, so an ID over 32767 characters would come out
                     // wrong.
-                    data.m_itemIDLenght = (System.Int16)element.m_itemID.Length;
+                    data.m_itemIDLength = (System.Int16)element.m_itemID.Length;
                 }
                 else
                 {
-                    data.m_itemIDLenght = 0;
+                    data.m_itemIDLength = 0;
                 }
                 data.m_name = element.m_name;
                 if (element.m_name != null)
                 {
-                    data.m_nameLenght = (System.Int16)element.m_name.Length;
+                    data.m_nameLength = (System.Int16)element.m_name.Length;
                 }
                 else
                 {
-                    data.m_nameLenght = 0;
+                    data.m_nameLength = 0;
                 }
                 // Hands back the array index as user data so later callbacks can find the element
                 // again.
@@ -694,9 +694,9 @@ namespace Calrito.OPCToolbox.Server
                 data.m_hasChildren = element.m_hasChildren == false ? (byte)0 : (byte)1;
                 data.m_ioMode = element.m_ioMode;
                 data.m_itemID = element.ItemID;
-                data.m_itemIDLenght = (System.Int16)element.m_itemID.Length;
+                data.m_itemIDLength = (System.Int16)element.m_itemID.Length;
                 data.m_name = element.m_name;
-                data.m_nameLenght = (System.Int16)element.m_name.Length;
+                data.m_nameLength = (System.Int16)element.m_name.Length;
                 data.m_userData = element.m_arrayIndex;
                 IntPtr pNamespaceElement = IntPtr.Zero;
                 OTS.OTSAddNamespaceElement(IntPtr.Zero, myList, data, ref pNamespaceElement);

@@ -137,9 +137,9 @@ namespace Calrito.OPCToolbox.Server
         public System.Byte m_hasChildren;
         public System.Byte m_ioMode;
         public System.String m_itemID;
-        public System.Int16 m_itemIDLenght;
+        public System.Int16 m_itemIDLength;
         public System.String m_name;
-        public System.Int16 m_nameLenght;
+        public System.Int16 m_nameLength;
         public System.Int32 m_userData;
     }
 

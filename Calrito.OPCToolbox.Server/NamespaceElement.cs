@@ -110,9 +110,9 @@ namespace Calrito.OPCToolbox.Server
             data.m_hasChildren = child.m_hasChildren ? (byte)1 : (byte)0;
             data.m_ioMode = child.m_ioMode;
             data.m_itemID = child.ItemID;
-            data.m_itemIDLenght = (short)data.m_itemID.Length;
+            data.m_itemIDLength = (short)data.m_itemID.Length;
             data.m_name = child.m_name;
-            data.m_nameLenght = (short)child.m_name.Length;
+            data.m_nameLength = (short)child.m_name.Length;
             data.m_userData = child.m_arrayIndex;
             return OTS.OTSAddNamespaceElement(m_objectHandle, IntPtr.Zero, data, ref child.m_objectHandle);
         }
