@@ -111,7 +111,7 @@ namespace TeldaVia.OpcServer
         /// Matches the exact lowercase string "acyclic"; any other spelling or case counts as
         /// cyclic.
         /// </summary>
-        public bool HasAcylicValues
+        public bool HasAcyclicValues
         {
             get
             {

@@ -73,10 +73,10 @@ namespace TeldaVia.OpcServer
         /// </summary>
         private static bool RecurseMatch(string configdata, TreeLink node)
         {
-            MyMatch[] arras = ConfigParser.GetMatches(configdata);
-            if (arras.Length > 0)
+            MyMatch[] matches = ConfigParser.GetMatches(configdata);
+            if (matches.Length > 0)
             {
-                foreach (MyMatch m in arras)
+                foreach (MyMatch m in matches)
                 {
                     if (m.success)
                     {
@@ -91,7 +91,7 @@ namespace TeldaVia.OpcServer
                         }
                     }
                 }
-                arras = null;
+                matches = null;
                 return true;
             }
             else

@@ -446,16 +446,16 @@ namespace TeldaVia.OpcServer
             }
         }
 
-        private void RaiseStatusUpate(StatusState statusEnum, int status)
+        private void RaiseStatusUpdate(StatusState statusEnum, int status)
         {
             this.status = statusEnum;
             // Copying the delegate first means an unsubscribe between the null check and the call
             // cannot cause a null reference.
-            EventHandler<StatusEventArgs> localEventStatusUpate = OnStatusUpdate;
+            EventHandler<StatusEventArgs> localEventStatusUpdate = OnStatusUpdate;
 
-            if (localEventStatusUpate != null)
+            if (localEventStatusUpdate != null)
             {
-                localEventStatusUpate(this, new StatusEventArgs(statusEnum, status));
+                localEventStatusUpdate(this, new StatusEventArgs(statusEnum, status));
             }
         }
 
@@ -483,7 +483,7 @@ namespace TeldaVia.OpcServer
             updateThread.Start();
 
             MyTrace.WriteLine("UpdateThread gestartet.");
-            RaiseStatusUpate(StatusState.TimerTick, 0);
+            RaiseStatusUpdate(StatusState.TimerTick, 0);
         }
 
         private void UpdateAllThread()
@@ -508,7 +508,7 @@ namespace TeldaVia.OpcServer
 
                 lock (hda)
                 {
-                    this.RaiseStatusUpate(Device.StatusState.LogOn, 16);
+                    this.RaiseStatusUpdate(Device.StatusState.LogOn, 16);
 
                     if (!hda.LoggedIn)
                     {
@@ -516,7 +516,7 @@ namespace TeldaVia.OpcServer
                         // Ready.
                         if (!hda.Logon())
                         {
-                            RaiseStatusUpate(StatusState.Error, 0);
+                            RaiseStatusUpdate(StatusState.Error, 0);
 
                             foreach (GenericNode node in checkList.Values)
                             {
@@ -536,7 +536,7 @@ namespace TeldaVia.OpcServer
                         }
                     }
 
-                    this.RaiseStatusUpate(Device.StatusState.Update, 33);
+                    this.RaiseStatusUpdate(Device.StatusState.Update, 33);
 
                     MyTrace.WriteLine("UpdateThread: Hole Messwerte");
 
@@ -550,7 +550,7 @@ namespace TeldaVia.OpcServer
                 // tree stays in place. Values are copied across by path in UpdateAllRecurse.
                 Device device = new Device();
 
-                this.RaiseStatusUpate(Device.StatusState.Parse, 49);
+                this.RaiseStatusUpdate(Device.StatusState.Parse, 49);
 
                 MyTrace.WriteLine("UpdateThread: Verarbeite Daten");
 
@@ -558,7 +558,7 @@ namespace TeldaVia.OpcServer
 
                 deviceContent = string.Empty;
 
-                this.RaiseStatusUpate(Device.StatusState.Parse, 67);
+                this.RaiseStatusUpdate(Device.StatusState.Parse, 67);
 
                 MyTrace.WriteLine("UpdateThread: Erzeuge Baumstruktur");
 
@@ -567,7 +567,7 @@ namespace TeldaVia.OpcServer
                 tLink.Clear();
                 tLink = null;
 
-                this.RaiseStatusUpate(Device.StatusState.Parse, 83);
+                this.RaiseStatusUpdate(Device.StatusState.Parse, 83);
 
                 MyTrace.WriteLine("UpdateThread: Aktualisiere OPC Werte");
 
@@ -598,7 +598,7 @@ namespace TeldaVia.OpcServer
                     MyTrace.WriteLine("UpdateThread: " + counter + " von " + counterAll + " Messwerten nicht aktualisiert.");
                 }
 
-                RaiseStatusUpate(Device.StatusState.Ready, 0);
+                RaiseStatusUpdate(Device.StatusState.Ready, 0);
 
                 MyTrace.WriteLine("UpdateThread: Status: Abgeschlossen");
 
@@ -611,7 +611,7 @@ namespace TeldaVia.OpcServer
                     }
                     else
                     {
-                        RaiseStatusUpate(StatusState.Error, 0);
+                        RaiseStatusUpdate(StatusState.Error, 0);
                         MyTrace.WriteLine("UpdateThread: LogOff fehlgeschlagen. (Session: " + hda.SessionId + ")");
                     }
                 }
@@ -684,18 +684,18 @@ namespace TeldaVia.OpcServer
             int delta = 16;
 
             MyTrace.WriteLine("ReadConfigThread: Starte");
-            this.RaiseStatusUpate(StatusState.Init, timeval);
+            this.RaiseStatusUpdate(StatusState.Init, timeval);
 
             timeval += delta;
 
-            this.RaiseStatusUpate(StatusState.LogOn, timeval);
+            this.RaiseStatusUpdate(StatusState.LogOn, timeval);
 
             timeval += delta;
 
             // Logon is attempted only when no session is open.
             if (!hda.LoggedIn && !hda.Logon())
             {
-                RaiseStatusUpate(StatusState.Error, 0);
+                RaiseStatusUpdate(StatusState.Error, 0);
                 RaiseReadConfigComplete(false);
 
                 MyTrace.WriteLine("ReadConfigThread: Konnte nicht einloggen");
@@ -704,7 +704,7 @@ namespace TeldaVia.OpcServer
 
             MyTrace.WriteLine("ReadConfigThread: Eingeloggt");
 
-            this.RaiseStatusUpate(StatusState.GetConf, timeval);
+            this.RaiseStatusUpdate(StatusState.GetConf, timeval);
             timeval += delta;
 
             string content = hda.GetConfig();
@@ -713,7 +713,7 @@ namespace TeldaVia.OpcServer
 
             if (string.IsNullOrEmpty(content))
             {
-                RaiseStatusUpate(StatusState.Error, 0);
+                RaiseStatusUpdate(StatusState.Error, 0);
 
                 MyTrace.WriteLine("ReadConfigThread: Fehler, keine Konfiguration empfangen.");
                 RaiseReadConfigComplete(false);
@@ -722,14 +722,14 @@ namespace TeldaVia.OpcServer
 
             TreeLink tLink = new TreeLink();
 
-            this.RaiseStatusUpate(StatusState.Parse, timeval);
+            this.RaiseStatusUpdate(StatusState.Parse, timeval);
             timeval += delta;
 
             MyTrace.WriteLine("ReadConfigThread: Verarbeite Konfiguration");
 
             ConfigParser.ParseConfig(content, tLink);
 
-            this.RaiseStatusUpate(StatusState.Parse, timeval);
+            this.RaiseStatusUpdate(StatusState.Parse, timeval);
             timeval += delta;
 
             MyTrace.WriteLine("ReadConfigThread: Erzeuge Baumstruktur");
@@ -738,7 +738,7 @@ namespace TeldaVia.OpcServer
             // RebuildPathLookup.
             ConfigConverter.ConvertConfig(this, tLink);
             
-            this.RaiseStatusUpate(StatusState.Ready, timeval);
+            this.RaiseStatusUpdate(StatusState.Ready, timeval);
 
             RaiseReadConfigComplete(true);
 

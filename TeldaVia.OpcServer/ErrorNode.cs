@@ -251,21 +251,21 @@ namespace TeldaVia.OpcServer
     {
       get
       {
-        string _Tmp = "";
+        string path = "";
         ConfigNode node;
         // Each new ancestor is put in front of what is already built, which keeps the order root
         // first.
         for (node = this.Parent; node != null; node = node.Parent)
         {
-          _Tmp = "<" + node.Tag + ">" +
+          path = "<" + node.Tag + ">" +
             "<nr>" + node.NR + "</nr>" +
             "<name>" + node.Name + "</name>" +
-            "</" + node.Tag + ">" + _Tmp;
+            "</" + node.Tag + ">" + path;
         }
 
-        _Tmp = "<get>" + _Tmp + "</get>";
+        path = "<get>" + path + "</get>";
 
-        return _Tmp;
+        return path;
       }
     }
 

@@ -1223,11 +1223,11 @@ namespace TeldaVia.OpcServer
 
         private void help_Click(object sender, EventArgs e)
         {
-            string exeName = Application.ExecutablePath;
-            string exeExt = exeName.Substring(exeName.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
+            string exePath = Application.ExecutablePath;
+            string exeFileName = exePath.Substring(exePath.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
             // Drops the last four characters, meaning ".exe". "OpcServer.exe" becomes "OpcServer",
             // and the help file opened is "OpcServer-<LanguageXml>.pdf" next to the executable.
-            string exeNameNoExt = exeExt.Substring(0, exeExt.Length - 4);
+            string exeNameNoExt = exeFileName.Substring(0, exeFileName.Length - 4);
             try
             {
                 Process.Start(Application.StartupPath + System.IO.Path.DirectorySeparatorChar + exeNameNoExt + "-" + MySettings.Default.LanguageXml + ".pdf");

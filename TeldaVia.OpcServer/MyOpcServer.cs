@@ -202,15 +202,15 @@ namespace TeldaVia.OpcServer
             // "/regserver" both give 1.
             if (System.Environment.GetCommandLineArgs().Length > 1)
             {
-                string[] v = System.Environment.GetCommandLineArgs();
+                string[] args = System.Environment.GetCommandLineArgs();
 
                 MyTrace.WriteLine("Gestartet mit Parameter: " + Environment.CommandLine);
 
-                if (v[1].Equals("/regserver", StringComparison.InvariantCultureIgnoreCase) == true)
+                if (args[1].Equals("/regserver", StringComparison.InvariantCultureIgnoreCase) == true)
                 {
                     return 1;
                 }
-                if (v[1].Equals("/unregserver", StringComparison.InvariantCultureIgnoreCase) == true)
+                if (args[1].Equals("/unregserver", StringComparison.InvariantCultureIgnoreCase) == true)
                 {
                     return 2;
                 }

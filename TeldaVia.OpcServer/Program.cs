@@ -67,7 +67,7 @@ namespace TeldaVia.OpcServer
 							WellKnownSidType.NetworkServiceSid
 						};
 
-                        FileSystemRights fileContolRights = FileSystemRights.FullControl;
+                        FileSystemRights fileControlRights = FileSystemRights.FullControl;
 
                         foreach (WellKnownSidType accountType in allAccounts)
                         {
@@ -76,7 +76,7 @@ namespace TeldaVia.OpcServer
                             NTAccount account = sid.Translate(typeof(NTAccount)) as NTAccount;
                             FileSystemAccessRule rule = new FileSystemAccessRule(
                                 account.ToString(),
-                                fileContolRights,
+                                fileControlRights,
                                 InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                                 PropagationFlags.None, AccessControlType.Allow);
 

@@ -418,8 +418,8 @@ namespace TeldaVia.OpcServer
                     double ipd = 0;
                     double.TryParse(istwert, out ipd);
                     // With Dezimal 0 the divisor is 1, so raw and scaled values are equal.
-                    double holiges = Math.Pow(10, dezimal);
-                    ipd /= holiges;
+                    double scale = Math.Pow(10, dezimal);
+                    ipd /= scale;
                     this.value = ipd;
                 }
             }
@@ -598,15 +598,15 @@ namespace TeldaVia.OpcServer
                 // string "350"; the raw value is rounded to a whole number. A string input is
                 // parsed with the current culture's decimal separator.
                 double fnv = 0;
-                double holiges = Math.Pow(10, dezimal);
+                double scale = Math.Pow(10, dezimal);
                 try
                 {
                     fnv = Convert.ToDouble(newValue, System.Globalization.CultureInfo.CurrentCulture);
-                    Istwert = Math.Round(fnv * holiges).ToString(System.Globalization.CultureInfo.CurrentCulture);
+                    Istwert = Math.Round(fnv * scale).ToString(System.Globalization.CultureInfo.CurrentCulture);
                 }
                 catch (System.OverflowException OFex)
                 {
-                    MyTrace.WriteLine("Overflow in SetFormattedValue, " + OFex.ToString() + ", " + OFex.Message + ", " + GetPath + ", " + fnv.ToString(System.Globalization.CultureInfo.CurrentCulture) + ", " + holiges.ToString(System.Globalization.CultureInfo.CurrentCulture));
+                    MyTrace.WriteLine("Overflow in SetFormattedValue, " + OFex.ToString() + ", " + OFex.Message + ", " + GetPath + ", " + fnv.ToString(System.Globalization.CultureInfo.CurrentCulture) + ", " + scale.ToString(System.Globalization.CultureInfo.CurrentCulture));
                     return false;
                 }
                 catch (Exception ex) when (ex is FormatException || ex is InvalidCastException)
