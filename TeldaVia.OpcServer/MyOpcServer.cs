@@ -87,7 +87,7 @@ namespace TeldaVia.OpcServer
             Application.ClientCheckPeriod = 1000;
             Application.PropertyDelimiter = '~';
 
-            uint ret = (uint)EnumResultCode.S_OK;
+            uint ret = EnumResultCode.S_OK;
             Application.ShutdownFunction = shutdown;
             // The creator must be set before Initialize so the toolkit builds MyClient,
             // MyTransaction and MyNamespaceElement instances instead of its base types.
@@ -175,7 +175,7 @@ namespace TeldaVia.OpcServer
 
                     if (myStr != null)
                     {
-                        if ((string)myStr != "Interactive User")
+                        if (myStr != "Interactive User")
                         {
                             AppId.SetValue("RunAs", "Interactive User");
                         }
@@ -248,7 +248,7 @@ namespace TeldaVia.OpcServer
                             tag.Datatype = typeof(Int16);
                             tag.IoMode = Calrito.OPCToolbox.Server.EnumIoMode.NONE;
                             tag.HasChildren = true;
-                            ((NamespaceElement)Application.NamespaceRoot).AddChild(tag);
+                            Application.NamespaceRoot.AddChild(tag);
 
                             RecurseConfigNodes(device.Nodes, tag);
                         }
@@ -395,7 +395,7 @@ namespace TeldaVia.OpcServer
                     attributeTag = new MyNamespaceElement();
                     attributeTag.Name = ProcessName(valueNode.Name.Trim());
                     attributeTag.AccessRights = Calrito.OPCToolbox.Server.EnumAccessRights.READABLE;
-                    attributeTag.Datatype = (System.Type)valueNode.GetValueType;
+                    attributeTag.Datatype = valueNode.GetValueType;
                     attributeTag.IoMode = Calrito.OPCToolbox.Server.EnumIoMode.REPORT;
                     attributeTag.HasChildren = false;
                     // The value's update rate is in seconds and the toolkit's in milliseconds,
