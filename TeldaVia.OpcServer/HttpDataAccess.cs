@@ -321,8 +321,7 @@ namespace TeldaVia.OpcServer
         public string GetHash(string data)
         {
             string message = Password + data + sessionId;
-            byte[] bytes = new byte[message.Length];
-            bytes = Encoding.ASCII.GetBytes(message);
+            byte[] bytes = Encoding.ASCII.GetBytes(message);
 
             HashAlgorithm md5 = new MD5CryptoServiceProvider();
             byte[] hashedBytes = md5.ComputeHash(bytes);

@@ -66,8 +66,6 @@ namespace TeldaVia.OpcServer
 						{
 							return;
 						}
-						NumberFormatInfo nfi = ((CultureInfo)CultureInfo.CurrentCulture.Clone()).NumberFormat;
-						nfi.NumberDecimalDigits = 3;
 						// Each line holds a time with milliseconds, private memory in bytes,
 						// handle count and the text, separated by tabs.
 						traceWriter.WriteLine(DateTime.Now.ToLongTimeString() + "." + DateTime.Now.Millisecond.ToString("000", CultureInfo.CurrentCulture) + "\t" + System.Diagnostics.Process.GetCurrentProcess().PrivateMemorySize64.ToString(CultureInfo.CurrentCulture) + "\t" + Process.GetCurrentProcess().HandleCount.ToString(CultureInfo.CurrentCulture) + "\t" + text);

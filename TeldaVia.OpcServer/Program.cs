@@ -23,26 +23,13 @@ namespace TeldaVia.OpcServer
             get
             {
                 string commonFolderName = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
-                string format = "{0}\\{1}";
-                string format2 = "{0}\\{1}\\{2}\\{3}";
                 string companyName = Application.CompanyName;
                 string productName = Application.ProductName;
                 string productVersion = Application.ProductVersion;
-                string companyFolder = string.Format(CultureInfo.CurrentCulture, format, new object[]
-		        {
-			        commonFolderName,
-			        companyName
-		        });
-                string appDataPath = string.Format(CultureInfo.CurrentCulture, format2, new object[]
-		        {
-			        commonFolderName,
-			        companyName,
-			        productName,
-			        productVersion
-		        });
+                string companyFolder = string.Format(CultureInfo.CurrentCulture, "{0}\\{1}", commonFolderName, companyName);
+                string appDataPath = string.Format(CultureInfo.CurrentCulture, "{0}\\{1}\\{2}\\{3}", commonFolderName, companyName, productName, productVersion);
 
-                object obj;
-                Monitor.Enter(obj = internalSyncObject);
+                Monitor.Enter(internalSyncObject);
                 try
                 {
                     //Wenn der Ordner noch nicht vorhanden ist
@@ -105,7 +92,7 @@ namespace TeldaVia.OpcServer
                 }
                 finally
                 {
-                    Monitor.Exit(obj);
+                    Monitor.Exit(internalSyncObject);
                 }
                 return appDataPath;
             }

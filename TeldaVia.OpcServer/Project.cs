@@ -85,8 +85,7 @@ namespace TeldaVia.OpcServer
 			}
 			else
 			{
-				FileNotFoundException fnfe = new FileNotFoundException(String.Format(CultureInfo.CurrentCulture, Resources.ErrorFileNotFound, fi.Name), filename);
-				throw fnfe;
+				throw new FileNotFoundException(String.Format(CultureInfo.CurrentCulture, Resources.ErrorFileNotFound, fi.Name), filename);
 			}
 		}
 
